@@ -35,7 +35,15 @@ namespace Agilent.TMFramework.Configuration
 		/// <remarks>
 		/// Usually policies are NOT updated if the new value is the same as the current value.
 		///</remarks>
-		IgnoreIfAlreadyCorrect
+		IgnoreIfAlreadyCorrect,
+		/// <summary>
+		/// When switches are set THEY WILL BE RAISED ONLY IF BELOW the value
+		/// </summary>
+		Minimum,
+		/// <summary>
+		/// When switches are set THEY WILL BE LOWERED ONLY IF ABOVE the value
+		/// </summary>
+		Maximum
 	}
 
 	/// <summary>

@@ -95,7 +95,7 @@ namespace Agilent.TMFramework.Configuration
 
 		/// <summary>
 		/// Gets whether the switch is set to its maximum value of <see
-		/// cref="ResultsLevel.LogAll"/>.
+		/// cref="ResultsLevel.All"/>.
 		/// </summary>
 		public bool LogAll
 		{
@@ -103,19 +103,19 @@ namespace Agilent.TMFramework.Configuration
 			{
 				// This is true only for an exact match, so a setting that matches neither member
 				// reads false here and in LogNone.
-				return SwitchSetting == (int) ResultsLevel.LogAll ;
+				return SwitchSetting == (int) ResultsLevel.All ;
 			}	// get 
 		}	// LogAll
 
 		/// <summary>
 		/// Gets whether the switch is set to its minimum value of <see
-		/// cref="ResultsLevel.LogNone"/>.
+		/// cref="ResultsLevel.None"/>.
 		/// </summary>
 		public bool LogNone
 		{
 			get
 			{
-				return SwitchSetting == (int) ResultsLevel.LogNone ;
+				return SwitchSetting == (int) ResultsLevel.None ;
 			}	// get
 		}	// LogNone
 

@@ -3,13 +3,6 @@ namespace Agilent.TMFramework.Configuration
 	using System;
 	using System.Globalization;
 
-	internal enum OverridePolicies
-	{
-		Override = 0,
-		Minimum,
-		Maximum
-	} // end of enum OverridePolicies
-
 	/// <summary>
 	/// One configured override for a policy switch, identified by display name and optional
 	/// subsystem; the entry text is bound to an int lazily.
@@ -273,6 +266,7 @@ namespace Agilent.TMFramework.Configuration
 
 				// Now override the value
 				if ((this.m_overridePolicy == OverridePolicies.Override && originalSwitch != boundValue)
+					|| (this.m_overridePolicy == OverridePolicies.IgnoreIfAlreadyCorrect && originalSwitch != boundValue)
 					|| (this.m_overridePolicy == OverridePolicies.Minimum && originalSwitch < boundValue)
 					|| (this.m_overridePolicy == OverridePolicies.Maximum && originalSwitch > boundValue))
 				{
