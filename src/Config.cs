@@ -2,6 +2,8 @@ namespace Agilent.TMFramework.Configuration
 {
 	using System.Collections;
 	using System.Collections.Specialized;
+	using System.Configuration;
+	using System.Xml;
 
 	/// <summary>
 	/// Summary description for Configuration.
@@ -26,6 +28,33 @@ namespace Agilent.TMFramework.Configuration
 				}
 				return settings;
 			}
+		}
+	}
+
+	/// <summary>
+	/// Reads the policies section of the program's configuration file into the nested tables
+	/// that PolicyManager reads, shaped like Config.InitialConfigurationSettings.
+	/// </summary>
+	public sealed class ConfigSectionHandler : IConfigurationSectionHandler
+	{
+		/// <summary>
+		/// Each attribute becomes a string entry, and each child element a table keyed by its
+		/// name attribute, or by its tag where it has none.
+		/// </summary>
+		public object Create(object parent, object configContext, XmlNode section)
+		{
+			// The true argument makes keys case-insensitive.
+			HybridDictionary table = new HybridDictionary(true);
+			foreach(XmlAttribute attribute in section.Attributes)
+			{
+				table[attribute.Name] = attribute.Value;
+			}
+			foreach(XmlElement child in section.SelectNodes("*"))
+			{
+				string key = child.HasAttribute("name") ? child.GetAttribute("name") : child.Name;
+				table[key] = Create(parent, configContext, child);
+			}
+			return table;
 		}
 	}
 }

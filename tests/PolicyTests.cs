@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Xml;
 using Agilent.TMFramework.Configuration;
 using Xunit;
 
@@ -162,6 +163,27 @@ namespace Tests
 				manager.GetPolicySwitchOverrideDescriptions( "Error Recovery" ) );
 			Assert.Equal( "", manager.GetPolicyDescription( "No Such Policy" ) );
 			Assert.Empty( manager.GetPolicySwitchOverrideDescriptions( "No Such Policy" ) );
+		}
+
+		[Fact]
+		public void SectionHandlerBuildsThePolicyTables()
+		{
+			XmlDocument document = new XmlDocument();
+			document.LoadXml( "<section><policies default='Quiet'><!-- one policy -->"
+				+ "<policy name='Quiet' description='No results'>"
+				+ "<switch name='Publishing Level' section='Sequencing' value='None' policy='Maximum'/>"
+				+ "</policy></policies></section>" );
+
+			IDictionary section = (IDictionary) new ConfigSectionHandler().Create( null, null, document.DocumentElement );
+
+			IDictionary policies = (IDictionary) section["policies"];
+			Assert.Equal( "Quiet", policies["Default"] );
+			IDictionary policy = (IDictionary) policies["Quiet"];
+			Assert.Equal( "No results", policy["description"] );
+			IDictionary aSwitch = (IDictionary) policy["Publishing Level"];
+			Assert.Equal( "None", aSwitch["value"] );
+			Assert.Equal( "Maximum", aSwitch["policy"] );
+			Assert.Equal( "Sequencing", aSwitch["section"] );
 		}
 	}
 }
