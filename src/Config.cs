@@ -11,8 +11,8 @@ namespace Agilent.TMFramework.Configuration
 	internal sealed class Config
 	{
 		/// <summary>
-		/// The collection is built once on first access and is not locked, so two first readers on
-		/// different threads may each build one.
+		/// The collection is built on first access and published only when complete, so two first
+		/// readers on different threads may each build one, but neither sees a partial one.
 		/// </summary>
 		private static HybridDictionary settings;
 
@@ -23,8 +23,9 @@ namespace Agilent.TMFramework.Configuration
 				if(settings == null)
 				{
 					// The true argument makes keys case-insensitive.
-					settings = new HybridDictionary(true);
-					settings.Add("policies", Policies.InitialConfigurationSettings);
+					HybridDictionary table = new HybridDictionary(true);
+					table.Add("policies", Policies.InitialConfigurationSettings);
+					settings = table;
 				}
 				return settings;
 			}

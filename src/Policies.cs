@@ -103,12 +103,12 @@ namespace Agilent.TMFramework.Configuration
 		}
 
 		/// <summary>
-		/// The finalizer calls the manager without a null check, unlike the constructor, which
-		/// skips registration when the manager is null.
+		/// A switch whose constructor threw before the manager was fetched has none to leave.
 		/// </summary>
 		~PolicySwitch()
 		{
-			m_manager.RemoveSwitchInstance( this );
+			if( m_manager != null )
+				m_manager.RemoveSwitchInstance( this );
 		}
 
 		/// <summary>

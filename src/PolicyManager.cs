@@ -416,7 +416,8 @@ namespace Agilent.TMFramework.Configuration
 				throw new ArgumentNullException("policyState");
 			// Applying a snapshot does not change the active policy, so the name reported
 			// afterwards stays that of the overriding policy.
-			policyState.OverrideSwitches( this.m_activeSwitches );
+			lock( this )
+				policyState.OverrideSwitches( this.m_activeSwitches );
 		}
 
 		internal PolicyState GetCurrentState( string policyName )

@@ -158,8 +158,16 @@ namespace Agilent.TMFramework.Configuration
 				{
 					if (this.m_boundValue == null)
 					{
-						// Try to convert the enumeration entry to its numeric equivalent
-                        this.m_boundValue = Int32.Parse(this.m_entry);
+						// Numbers joined by '|' are OR-ed as in OverrideSwitch; an enumeration name
+						// needs the switch's type, so it stays unbound until OverrideSwitch binds it.
+						int tempSwitchValue = 0, tokenValue;
+						foreach (string exprToken in this.m_entry.Split('|'))
+						{
+							if (!Int32.TryParse(exprToken.Trim(), out tokenValue))
+								return 0;
+							tempSwitchValue |= tokenValue;
+						} // end of foreach
+						this.m_boundValue = tempSwitchValue;
 					} // end of if()
 
 					return (null != this.m_boundValue) ? (int)this.m_boundValue : 0;
@@ -298,7 +306,8 @@ namespace Agilent.TMFramework.Configuration
 					{
 						// Gives the enumeration name where one exists, so the entry reads back in
 						// the same form it could be configured with.
-						Object newObj = Convert.ChangeType(currSwitchValue, enumType);
+						Object newObj = enumType.IsEnum ? Enum.ToObject(enumType, currSwitchValue)
+							: Convert.ChangeType(currSwitchValue, enumType);
 
 						if (null != newObj)
 						{
@@ -316,6 +325,10 @@ namespace Agilent.TMFramework.Configuration
 						this.m_entry = currSwitchValue.ToString();
 					} // end of catch
 				}
+				else
+				{
+					this.m_entry = currSwitchValue.ToString();
+				} // end of else
 			} // end of synchronize lock
 		} // end of function
 

@@ -17,15 +17,18 @@ namespace Tests
 			new PolicyOverride( "Normal" );
 		}
 
-		private class BoolSwitch : PolicySwitch
+		private class TypedSwitch : PolicySwitch
 		{
-			public BoolSwitch() : base( "Tests", "Flag", "" )
+			private Type m_type;
+
+			public TypedSwitch( Type type ) : base( "Tests", "Flag", "" )
 			{
+				m_type = type;
 			}
 
 			public override Type EnumerationType
 			{
-				get { return typeof( bool ); }
+				get { return m_type; }
 			}
 		}
 
@@ -48,6 +51,10 @@ namespace Tests
 			Assert.StartsWith( "switch display name cannot be null", error.Message );
 			error = Assert.Throws<ArgumentException>( () => new ThresholdPolicySwitch( "Tests", " " ) );
 			Assert.Equal( "DisplayName must be a valid non-empty string", error.Message );
+
+			// The switches that threw are finalized without ever having been registered.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 		}
 
 		[Fact]
@@ -77,7 +84,7 @@ namespace Tests
 			level.UpdateSwitch( "NONE" );
 			Assert.True( level.LogNone );
 
-			BoolSwitch flag = new BoolSwitch();
+			TypedSwitch flag = new TypedSwitch( typeof( bool ) );
 			flag.UpdateSwitch( "True" );
 			Assert.Equal( 1, flag.SwitchSetting );
 			flag.UpdateSwitch( "false" );
@@ -91,6 +98,13 @@ namespace Tests
 
 			new SwitchOverride( "Threshold", "Parse", "1|4", OverridePolicies.Override ).OverrideSwitch( threshold );
 			Assert.Equal( 5, threshold.Threshold );
+
+			// Without a switch, Value binds numbers alone and leaves a name for OverrideSwitch.
+			Assert.Equal( 5, new SwitchOverride( "Threshold", "Parse", "1|4", OverridePolicies.Override ).Value );
+			SwitchOverride all = new SwitchOverride( "Level", "Parse", "All", OverridePolicies.Override );
+			Assert.Equal( 0, all.Value );
+			all.OverrideSwitch( level );
+			Assert.True( level.LogAll );
 		}
 
 		[Fact]
@@ -134,6 +148,13 @@ namespace Tests
 			Assert.True( level.LogAll );
 			Assert.Equal( 0, threshold.Threshold );
 			Assert.Equal( new[] { "Normal", "Error Recovery", "Initialization", "Debug" }, PolicyOverride.AvailablePolicyNames );
+
+			// A saved state reads its entry from the switch, whatever type the switch has.
+			TypedSwitch untyped = new TypedSwitch( null );
+			untyped.SwitchSetting = 2;
+			SwitchOverride saved = new SwitchOverride( "Flag", "Tests", "1", OverridePolicies.Override );
+			saved.GetCurrentState( untyped );
+			Assert.Equal( "2", saved.Entry );
 		}
 
 		[Fact]
