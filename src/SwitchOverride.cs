@@ -295,6 +295,8 @@ namespace Agilent.TMFramework.Configuration
 				// The bound value is taken straight from the switch, so a later Value or
 				// OverrideSwitch call uses it without parsing the entry.
 				this.m_boundValue = currSwitchValue;
+				// The entry follows it as a number, unless an enumeration name is found below.
+				this.m_entry = currSwitchValue.ToString();
 
 				// Get the enumerated type of the PolicySwitch
 				Type enumType = aSwitch.EnumerationType;
@@ -325,10 +327,6 @@ namespace Agilent.TMFramework.Configuration
 						this.m_entry = currSwitchValue.ToString();
 					} // end of catch
 				}
-				else
-				{
-					this.m_entry = currSwitchValue.ToString();
-				} // end of else
 			} // end of synchronize lock
 		} // end of function
 
