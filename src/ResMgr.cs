@@ -176,9 +176,7 @@ namespace Agilent.TMFramework.Configuration
 		{
 			get
 			{
-				// The resource key is spelled exactly as written; changing it here without
-				// changing the resource file breaks the lookup.
-				return ResMgr.GetString("PolicySelector_witchListingMissingPolicy");
+				return ResMgr.GetString("PolicySelector_SwitchListingMissingPolicy");
 			}
 		}
 
