@@ -134,8 +134,7 @@ namespace Agilent.TMFramework.Configuration
 		{
 			// True forces every restored switch to Override, so Reset writes back values even when
 			// they look unchanged.
-			PolicyState retVal = PolicyState.CreatePolicyState( this, activePolicy, activeSwitches, true );
-			return retVal;
+			return PolicyState.CreatePolicyState( this, activePolicy, activeSwitches, true );
 		}
 	}
 }

@@ -250,8 +250,6 @@ namespace Agilent.TMFramework.Configuration
 			lock( this )
 			{
 				this.m_activeSwitches.Add( newSwitch );
-				string subsystem = newSwitch.Subsystem;
-				string name = newSwitch.DisplayName;
 				// Switches are recorded even when no policy is active, so a later policy change
 				// still reaches them.
 				if( m_activePolicy == null ) return;
