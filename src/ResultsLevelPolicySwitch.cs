@@ -60,21 +60,21 @@ namespace Agilent.TMFramework.Configuration
 		/// range.</remarks>
 		protected override void OnSwitchSettingChanged()
 		{
-			// Every change to SwitchSetting, from any path, ends up here. Values outside 0 through
-			// 1 are corrected rather than rejected, and a trace line names the switch.
-			if ( SwitchSetting < 0 )
+			// Every change to SwitchSetting, from any path, ends up here. Values outside None
+			// through All are corrected rather than rejected, and a trace line names the switch.
+			if ( SwitchSetting < (int) ResultsLevel.None )
 			{
 				Trace.WriteLine( string.Format(
 					ResMgr.ResultsSwitchLevelTooLow, DisplayName ) ) ;
 				// The corrected value is in range, so if this assignment raises the handler again,
 				// nothing further changes.
-				SwitchSetting = 0 ;
+				SwitchSetting = (int) ResultsLevel.None ;
 			}	// if below zero
-			else if ( SwitchSetting > 1 )
+			else if ( SwitchSetting > (int) ResultsLevel.All )
 			{
 				Trace.WriteLine( string.Format(
 					ResMgr.ResultsSwitchLevelTooHigh, DisplayName ) ) ;
-				SwitchSetting = 1 ;
+				SwitchSetting = (int) ResultsLevel.All ;
 			}	// if above max
 		}	// OnSwitchSettingChanged
 		#endregion
@@ -134,7 +134,7 @@ namespace Agilent.TMFramework.Configuration
 			set
 			{
 				// There is no range check here. Any ResultsLevel value is cast straight through,
-				// and OnSwitchSettingChanged then clamps it to 0 or 1.
+				// and OnSwitchSettingChanged then clamps it to None or All.
 				SwitchSetting = (int) value ;
 			}	// set
 		}	// Level
