@@ -61,7 +61,7 @@ namespace Agilent.TMFramework.Configuration
 			get
 			{
 				HybridDictionary polset = new HybridDictionary( true );
-				HybridDictionary effect = null;
+				HybridDictionary policyEntry = null;
 
 				// Lowercase "default" is read as "Default" later; the lookup works because this
 				// table ignores case.
@@ -69,33 +69,33 @@ namespace Agilent.TMFramework.Configuration
 
 				// Unlike the other policies, this table is case-sensitive, so its "name" and
 				// "description" lookups need the exact lowercase keys.
-				effect = new HybridDictionary();
-				effect["name"] = "Normal";
-				effect["description"] = "Use this policy for normal testing";
-				effect["Publishing Level"] = BuildSwitchEntry("Publishing Level", "Sequencing", "All", "Override" );
-				effect["Stop On Fail Count"] = BuildSwitchEntry("Stop On Fail Count", "Sequencing", "1", "Override" );
-				polset["Normal"] = effect;
+				policyEntry = new HybridDictionary();
+				policyEntry["name"] = "Normal";
+				policyEntry["description"] = "Use this policy for normal testing";
+				policyEntry["Publishing Level"] = BuildSwitchEntry("Publishing Level", "Sequencing", "All", "Override" );
+				policyEntry["Stop On Fail Count"] = BuildSwitchEntry("Stop On Fail Count", "Sequencing", "1", "Override" );
+				polset["Normal"] = policyEntry;
 
-				effect = new HybridDictionary(true);
-				effect["name"] = "Error Recovery";
-				effect["description"] = "Use during error recovery to suppress results publishing and run past failures.";
-				effect["Publishing Level"] = BuildSwitchEntry("Publishing Level", "Sequencing", "None", "Override" );
-				effect["Stop On Fail Count"] = BuildSwitchEntry("Stop On Fail Count", "Sequencing", "0", "Override" );
-				polset["Error Recovery"] = effect;
+				policyEntry = new HybridDictionary(true);
+				policyEntry["name"] = "Error Recovery";
+				policyEntry["description"] = "Use during error recovery to suppress results publishing and run past failures.";
+				policyEntry["Publishing Level"] = BuildSwitchEntry("Publishing Level", "Sequencing", "None", "Override" );
+				policyEntry["Stop On Fail Count"] = BuildSwitchEntry("Stop On Fail Count", "Sequencing", "0", "Override" );
+				polset["Error Recovery"] = policyEntry;
 
-				effect = new HybridDictionary(true);
-				effect["name"] = "Initialization";
-				effect["description"] = "Use during initialization to suppress results publishing and run past failures.";
-				effect["Publishing Level"] = BuildSwitchEntry("Publishing Level", "Sequencing", "None", "Override" );
-				effect["Stop On Fail Count"] = BuildSwitchEntry("Stop On Fail Count", "Sequencing", "0", "Override" );
-				polset["Initialization"] = effect;
+				policyEntry = new HybridDictionary(true);
+				policyEntry["name"] = "Initialization";
+				policyEntry["description"] = "Use during initialization to suppress results publishing and run past failures.";
+				policyEntry["Publishing Level"] = BuildSwitchEntry("Publishing Level", "Sequencing", "None", "Override" );
+				policyEntry["Stop On Fail Count"] = BuildSwitchEntry("Stop On Fail Count", "Sequencing", "0", "Override" );
+				polset["Initialization"] = policyEntry;
 
-				effect = new HybridDictionary(true);
-				effect["name"] = "Debug";
-				effect["description"] = "Use during debugging sessions to include more information";
-				effect["Publishing Level"] = BuildSwitchEntry("Publishing Level", "Sequencing", "All", "Override" );
-				effect["Stop On Fail Count"] = BuildSwitchEntry("Stop On Fail Count", "Sequencing", "0", "Override" );
-				polset["Debug"] = effect;
+				policyEntry = new HybridDictionary(true);
+				policyEntry["name"] = "Debug";
+				policyEntry["description"] = "Use during debugging sessions to include more information";
+				policyEntry["Publishing Level"] = BuildSwitchEntry("Publishing Level", "Sequencing", "All", "Override" );
+				policyEntry["Stop On Fail Count"] = BuildSwitchEntry("Stop On Fail Count", "Sequencing", "0", "Override" );
+				polset["Debug"] = policyEntry;
 
 				return polset;
 			} // end InitialConfigurationSettings get
